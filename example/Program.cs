@@ -123,7 +123,7 @@ public static class Host
                     h.happiness_metre = Add<Image>("HappinessMetre").gameObject;
                     h.happiness_level = 50;
                 });
-                Add<Collider>("Player");
+                Add<Collider>("Player").transform.localPosition = new Vector3(0, 0, -5);
                 Add<UMA_maker_1>("Player", m =>
                 {
                     m.generateOnStart = true;

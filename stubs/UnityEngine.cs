@@ -170,14 +170,20 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
+        /// <summary>World position, rotation and scale aside.</summary>
+        Vector3 position => parentTransform == null ? localPosition : parentTransform.position + localPosition;
+
+        /// <summary>Keeps the world position, as Unity does.</summary>
         public Transform parent
         {
             get => parentTransform;
             set
             {
+                var world = position;
                 parentTransform?.children.Remove(this);
                 parentTransform = value;
                 value?.children.Add(this);
+                localPosition = world - (value?.position ?? Vector3.zero);
             }
         }
     }
@@ -189,6 +195,8 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => a + b * -1;
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
