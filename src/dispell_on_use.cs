@@ -7,6 +7,8 @@ using PixelCrushers.DialogueSystem;
 public class dispell_on_use : MonoBehaviour {
     public int dispel_cost;
     private int corruption;
+    // Set on dispelling, so using the barrier again before it is destroyed does nothing.
+    private bool isDispelled = false;
     public Animator pl_anim;
     public string alert_on_dispell;
     public bool startRestoration;
@@ -15,12 +17,13 @@ public class dispell_on_use : MonoBehaviour {
     void OnUse()
     {
         corruption = DialogueLua.GetVariable("Corruption_level").AsInt;
-        if (corruption >= dispel_cost)
+        if (isDispelled == false && corruption >= dispel_cost)
         {
             Dispell();
         }
     }
     void Dispell(){
+        isDispelled = true;
         // The object is destroyed 2 seconds later, so the rest of this method and the animation
         // run first.
         Destroy(gameObject, 2);

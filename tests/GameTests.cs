@@ -112,12 +112,13 @@ public class GameTests
         Host.Run("wait 2");
         Assert.NotNull(GameObject.Find("Barrier"));
         Assert.Empty(Get<Animator>("Jessica").triggers);
-        Host.Run("send CorruptionManager GainCorruption 5");
+        Host.Run("send CorruptionManager GainCorruption 9");
+        Host.Run("send Barrier OnUse");
         Host.Run("send Barrier OnUse");
         Assert.Equal(new[] { "Dispell" }, Get<Animator>("Jessica").triggers);
         Assert.Equal("The barrier gives way", DialogueLua.GetVariable("Alert").AsString);
-        Assert.Equal("1", Get<Text>("CorruptionText").text);
-        Host.Run("wait 1.5");
+        Assert.Equal("5", Get<Text>("CorruptionText").text);
+        Host.Run("wait 1.25");
         Assert.NotNull(GameObject.Find("Barrier"));
         Assert.Equal(51, Get<HappinessController>("HappinessManager").happiness_level);
         Host.Run("wait 0.25");
